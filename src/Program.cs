@@ -59,7 +59,7 @@ namespace DravoLia
                 if (_settingsXmlDoc != null)
                 {
                     // CreateObject returns null on empty input or on any deserialization error. In
-                    // that case settings becomes null and the later report lookups fail.
+                    // that case settings becomes null and the later report lookups find no report.
                     settings = (Settings)Common.CreateObject(_settingsXmlDoc.InnerXml, new Settings());
                 }
             }
@@ -368,7 +368,7 @@ namespace DravoLia
                             emailBody.AppendLine("Job Completed :) ");
 
                             // emailBody is  a StringBuilder
-                            Mail.GetEmail.SendUpdateEmail(emailBody, null, "");
+                            Mail.GetEmail.SendUpdateEmail(emailBody, settings, upperReportName);
                         }
                     }
                     else

@@ -489,9 +489,7 @@ namespace DravoLia.Excel
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].NumberFormat = " #,###,###";
                     excelSheet.Cells[rowCount, 1] = "Total";
                     excelSheet.Cells[rowCount, 9] = totalwip;
-                    // The WIP > 60 total is written as half the summed value, using integer
-                    // division. A sum of 1001 shows as 500.
-                    excelSheet.Cells[rowCount, 10] = totalwip60 / 2;
+                    excelSheet.Cells[rowCount, 10] = totalwip60;
                     excelSheet.Cells[rowCount, 17] = ninetyto120;
                     excelSheet.Cells[rowCount, 18] = over120;
                     excelSheet.Cells[rowCount, 7] = totalContractValue;
@@ -521,9 +519,10 @@ namespace DravoLia.Excel
                 return string.Empty;
         }
         /// <summary>
-        /// Applies border and shading to one range per row at row 4, always the same row, since
-        /// rowCount does not advance. It writes no data, saves nothing, and always returns an empty
-        /// string.
+        /// Writes one row per DataTable row from row 4 down, with the same layout and shading as
+        /// FULL_WIP_REPORT_CreateExcel but no totals, and formats the row below them as the total
+        /// row. Returns the saved path, or an empty string on any failure or when no server
+        /// settings are found for ReportName.
         /// </summary>
         public static string WIP_AR_REPORT_AHOC_CreateExcel(DataTable dtInfo, string ProjectMgr, int b = 0, Models.Settings settings = null, string ReportName = "")
         {
@@ -560,7 +559,37 @@ namespace DravoLia.Excel
                         {
                             Rng.Cells.Interior.Color = XlRgbColor.rgbLightBlue;
                         }
+                        for (int col = 0; col < dtInfo.Columns.Count; col++)
+                        {
+                            excelSheet.Cells[rowCount, col + 1] = row[col].ToString();
+                            if (dtInfo.Columns[col].ColumnName == "RowId")
+                            {
+                                excelSheet.Cells[rowCount, col + 1] = RowsCount;
+                            }
+                            if (dtInfo.Columns[col].ColumnName == "Department")
+                            {
+                                if (b == 1 && sHeader == "") sHeader = row[col].ToString() + " : WIP and AR Tracking";
+                            }
+                        }
+                        excelSheet.Cells[1, 12] = System.DateTime.Now.ToString("MM/dd/yyyy");
+                        if (b == 1) excelSheet.Cells[1, 8] = (String)sHeader.ToString();
+                        rowCount++;
+                        j++;
                     }
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Font.Bold = true;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Font.Color = Color.White;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Interior.Color = Color.DarkBlue;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].NumberFormat = " #,###,###";
+
+                    excel.UserControl = true;
+                    excelBook.SaveAs(outputpath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing,
+                                         Type.Missing, Type.Missing, Type.Missing);
+                    excelBook.Close(true, Type.Missing, Type.Missing);
+                    if (excel != null)
+                    {
+                        excel.Quit();
+                    }
+                    return outputpath;
                 }
                 catch (Exception ex)
                 {

@@ -1,5 +1,4 @@
 using DravoLia.Models;
-using DravoLia.Repository;
 using DravoLia.Utility;
 using System;
 using System.Configuration;
@@ -52,7 +51,7 @@ namespace DravoLia.Mail
                 SmtpServer.Port = 25;
                 SmtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
                 SmtpServer.UseDefaultCredentials = false;
-                SmtpServer.Host = "smtp.mailhost.example";
+                SmtpServer.Host = ConfigurationManager.AppSettings["SmtpHost"];
 
                 msg.IsBodyHtml = true;
                 // Read before the filename check, so a missing InputDirectory key throws even when
@@ -65,8 +64,6 @@ namespace DravoLia.Mail
                 {
                     Attachment attachment;
                     attachment = new System.Net.Mail.Attachment(filename);
-                    msg.Attachments.Add(attachment);
-                    msg.Attachments.Add(attachment);
                     msg.Attachments.Add(attachment);
 
                    
@@ -122,7 +119,7 @@ namespace DravoLia.Mail
                 SmtpServer.Port = 25;
                 SmtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
                 SmtpServer.UseDefaultCredentials = false;
-                SmtpServer.Host = "smtp.mailhost.example";
+                SmtpServer.Host = ConfigurationManager.AppSettings["SmtpHost"];
 
                 msg.IsBodyHtml = true;
                 
@@ -176,7 +173,7 @@ namespace DravoLia.Mail
                 SmtpServer.Port = 25;
                 SmtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
                 SmtpServer.UseDefaultCredentials = false;
-                SmtpServer.Host = "smtp.mailhost.example";
+                SmtpServer.Host = ConfigurationManager.AppSettings["SmtpHost"];
 
                 msg.IsBodyHtml = true;
                 msg.Subject = "Job Update: WIP AND AR Tracking ";

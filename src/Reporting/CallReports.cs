@@ -116,23 +116,16 @@ namespace DravoLia.Reporting
                             RecipSettings = row["Email"].ToString();
                             System.Console.WriteLine(row["Department"]);
                             filename = Excel.CreateExcelFromTemplate.FT_BUH_EXTRACT_CreateExcel(dt2, row["Department"].ToString(), 1, settings, ReportName);
-                            // The method returns after the first department that yields rows: 0 if
-                            // its file was made and mailed, 1 if not. Later departments are never
-                            // processed.
                             if (!string.IsNullOrEmpty(filename))
                             {
                                 Mail.GetEmail.SendEmail(filename, 0, RecipSettings, row["Department"].ToString(), settings, ReportName);
-                                return 0;
                             }
-                            return 1;
                         }
                     }
                 }
                 else
                     return 1;
 
-                // Reached only when no department had rows, so the log says success though nothing
-                // was sent.
                 Common.LogEntry.Info("Successful: Create Excel and Sent BUH Emails");
                 return 0;
             }

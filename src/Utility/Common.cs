@@ -28,11 +28,12 @@ namespace DravoLia.Utility
 
         /// <summary>
         /// Case-insensitive match on reportname. The first match wins when there are duplicates,
-        /// and null is returned when nothing matches. A null reportname in any entry throws.
+        /// and null is returned when nothing matches, also for null settings or Servers. A null
+        /// reportname in any entry throws.
         /// </summary>
         public static ServerSettings GetServerSettings(Settings settings, string reportName)
         {
-            var serverSettings = settings.Servers.Where(x => x.reportname.ToUpper() == reportName.ToUpper()).FirstOrDefault();
+            var serverSettings = settings?.Servers?.Where(x => x.reportname.ToUpper() == reportName.ToUpper()).FirstOrDefault();
 
             return serverSettings;
         }
