@@ -39,8 +39,9 @@ namespace DravoLia
 
         /// <summary>
         /// Loads InputDirectory from app settings, then deserializes the named XML file in that
-        /// directory into the static settings. If the file is missing, the error is only logged and
-        /// settings stays as the empty default. The upperReportName parameter is not read here.
+        /// directory into the static settings. If the file is missing, the error is printed and
+        /// logged and settings stays as the empty default, so the report finds no settings and
+        /// ends with 1. The upperReportName parameter is not read here.
         /// </summary>
         private static void Init(string upperReportName)
         {
@@ -59,7 +60,8 @@ namespace DravoLia
                 if (_settingsXmlDoc != null)
                 {
                     // CreateObject returns null on empty input or on any deserialization error. In
-                    // that case settings becomes null and the later report lookups find no report.
+                    // that case settings becomes null, the later report lookups find no report and
+                    // the report ends with 1.
                     settings = (Settings)Common.CreateObject(_settingsXmlDoc.InnerXml, new Settings());
                 }
             }
@@ -145,8 +147,9 @@ namespace DravoLia
                     Common.LogEntry.Error("could not get data for report");
                     return 1;
                 }
+                return 0;
             }
-            return 0;
+            return 1;
         }
 
         /// <summary>
@@ -164,7 +167,7 @@ namespace DravoLia
 
         /// <summary>
         /// The report name is upper-cased before Init runs and before the switch, so "-N
-        /// ft_buh_extract" also matches. An unknown name starts no thread and still returns 0.
+        /// ft_buh_extract" also matches. An unknown name starts no thread and returns 1.
         /// </summary>
         private static int RunReport(string ReportName)
         {
@@ -228,6 +231,14 @@ namespace DravoLia
                         WorkerThread.Start();
                         break;
                     }
+                default:
+                    {
+                        Console.WriteLine(string.Format("Invalid argument found: {0}", ReportName));
+                        Common.LogEntry.Error("Invalid argument");
+                        PrintUsage();
+                        retval = 1;
+                        break;
+                    }
             }
 
             return retval;
@@ -235,36 +246,36 @@ namespace DravoLia
 
         /// <summary>
         /// Thread entry points must be parameterless void methods, so each one wraps its runner
-        /// with a fixed report name. The int result is discarded.
+        /// with a fixed report name. The int result becomes the process exit code.
         /// </summary>
         private static void ProcessReport_Run_WIP_AR_REPORT_AHOC_Report()
         {
-            var retval = Run_WIP_AR_REPORT_AHOC_Report("WIP_AR_REPORT_AHOC");
+            Environment.ExitCode = Run_WIP_AR_REPORT_AHOC_Report("WIP_AR_REPORT_AHOC");
         }
 
         private static void ProcessReport_Run_BUH_FRI_ONLY_WIP_Report()
         {
-            var retval = Run_BUH_FRI_ONLY_WIP_Report("BUH_FRI_ONLY_WIP");
+            Environment.ExitCode = Run_BUH_FRI_ONLY_WIP_Report("BUH_FRI_ONLY_WIP");
         }
 
         private static void ProcessReport_Run_EPR_HR_Report()
         {
-            var retval = Run_EPR_HR_Report("EPR_HR");
+            Environment.ExitCode = Run_EPR_HR_Report("EPR_HR");
         }
 
         private static void ProcessReport_RunFT_WIP_Report()
         {
-            var retval = RunFT_WIP_Report("FULL_WIP_REPORT");
+            Environment.ExitCode = RunFT_WIP_Report("FULL_WIP_REPORT");
         }
 
         private static void ProcessReport_RunFT_BH_extract()
         {
-            var retval = RunFT_BH_extract("FT_BUH_EXTRACT");
+            Environment.ExitCode = RunFT_BH_extract("FT_BUH_EXTRACT");
         }
 
         /// <summary>
-        /// Same flow as the other runners. Here a non-zero result from the report call is not
-        /// logged and still returns 0, and null data also returns 0.
+        /// Same flow as the other runners: a failed report call, null data, missing configuration or
+        /// no settings entry for the report returns 1.
         /// </summary>
         private static int Run_WIP_AR_REPORT_AHOC_Report(string upperReportName)
         {
@@ -302,6 +313,12 @@ namespace DravoLia
                             Common.LogEntry.Info("Job Completed :)  \n");
                             emailBody.AppendLine("Job Completed :) ");
                         }
+                        else
+                        {
+                            Console.WriteLine("error in CallReports.WIP_AR_REPORT_AHOC_Report");
+                            Common.LogEntry.Error("CallReports.WIP_AR_REPORT_AHOC_Report");
+                            return 1;
+                        }
                     }
                     else
                     {
@@ -323,8 +340,15 @@ namespace DravoLia
                         return 1;
                     }
                 }
+                else
+                {
+                    Console.WriteLine("could not get data for report");
+                    Common.LogEntry.Error("could not get data for report");
+                    return 1;
+                }
+                return 0;
             }
-            return 0;
+            return 1;
         }
 
         /// <summary>
@@ -370,6 +394,12 @@ namespace DravoLia
                             // emailBody is  a StringBuilder
                             Mail.GetEmail.SendUpdateEmail(emailBody, settings, upperReportName);
                         }
+                        else
+                        {
+                            Console.WriteLine("error in CallReports.BUH_FRI_ONLY_WIP_Report");
+                            Common.LogEntry.Error("CallReports.BUH_FRI_ONLY_WIP_Report");
+                            return 1;
+                        }
                     }
                     else
                     {
@@ -391,13 +421,20 @@ namespace DravoLia
                         return 1;
                     }
                 }
+                else
+                {
+                    Console.WriteLine("could not get data for report");
+                    Common.LogEntry.Error("could not get data for report");
+                    return 1;
+                }
+                return 0;
             }
-            return 0;
+            return 1;
         }
 
         /// <summary>
-        /// A failed report call is logged, but the method still returns 0. Only missing
-        /// configuration yields 1.
+        /// A failed report call, null data, missing configuration or no settings entry for the
+        /// report is logged where it is found and yields 1.
         /// </summary>
         private static int Run_EPR_HR_Report(string upperReportName)
         {
@@ -442,6 +479,7 @@ namespace DravoLia
                         {
                             Console.WriteLine("error in CallReports.EPR_HR_BUHReport");
                             Common.LogEntry.Error("CallReports.EPR_HR_BUHReport");
+                            return 1;
                         }
                     }
                     else
@@ -464,12 +502,19 @@ namespace DravoLia
                         return 1;
                     }
                 }
+                else
+                {
+                    Console.WriteLine("could not get data for report");
+                    Common.LogEntry.Error("could not get data for report");
+                    return 1;
+                }
+                return 0;
             }
-            return 0;
+            return 1;
         }
 
         /// <summary>
-        /// Same behaviour as Run_EPR_HR_Report: report failure is logged and 0 is returned. No
+        /// Same behaviour as Run_EPR_HR_Report: report failure is logged and 1 is returned. No
         /// email is sent.
         /// </summary>
         private static int RunFT_WIP_Report(string upperReportName)
@@ -512,6 +557,7 @@ namespace DravoLia
                         {
                             Console.WriteLine("error in CallReports.WIP_Report_BUHReport");
                             Common.LogEntry.Error("CallReports.WIP_Report_BUHReport");
+                            return 1;
                         }
                     }
                     else
@@ -534,15 +580,21 @@ namespace DravoLia
                         return 1;
                     }
                 }
+                else
+                {
+                    Console.WriteLine("could not get data for report");
+                    Common.LogEntry.Error("could not get data for report");
+                    return 1;
+                }
+                return 0;
             }
-            return 0;
+            return 1;
         }
 
         /// <summary>
         /// Entry point. Accepts "-H" alone, or "-N &lt;report&gt;" optionally followed by "-C
-        /// &lt;settings file&gt;". Returns 1 on any argument error. Otherwise it returns the value
-        /// of RunReport, which is 0 once a worker thread has been started, so the exit code never
-        /// reflects how the report itself went.
+        /// &lt;settings file&gt;". Returns 1 on any argument error or unknown report. Otherwise it
+        /// waits for the worker thread and returns the report's result.
         /// </summary>
         private static int Main(string[] args)
         {
@@ -673,11 +725,13 @@ namespace DravoLia
             Common.LogEntry.Info("Starting CyriTo Report Runner");
 
             Console.WriteLine("Starting CyriTo Report Runner");
-            // RunReport returns as soon as the worker thread has started. Because that thread is a
-            // foreground thread, the process stays alive until the report finishes.
+            // RunReport returns as soon as the worker thread has started. The thread sets
+            // Environment.ExitCode to the report's result, so Main waits for it before returning
+            // that result.
             int retVal = RunReport(NameOfReport);
+            WorkerThread?.Join();
 
-            return retVal;
+            return retVal != 0 ? retVal : Environment.ExitCode;
         }
     }
 }

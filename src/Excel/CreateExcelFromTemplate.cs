@@ -337,9 +337,7 @@ namespace DravoLia.Excel
                     }
                     Mail.GetEmail.SendEmail("", 1, ex.ToString(), settings.GlobalSettings.DefaultEmail);
                     Console.WriteLine(ex.ToString() + "Error Creating Excel " );
-                    // The catch returns the output path, not an empty string. A non-empty return
-                    // from this method does not by itself mean the file was saved.
-                    return outputpath;
+                    return "";
                 }
             }
             else

@@ -85,8 +85,12 @@ namespace DravoLia.Mail
 
 
 
-                SmtpServer.Send(msg);
-                SmtpServer.Dispose();
+                // Disposing the message closes the attachment files, also when Send throws.
+                using (msg)
+                using (SmtpServer)
+                {
+                    SmtpServer.Send(msg);
+                }
             }
         }
         /// <summary>
@@ -108,7 +112,7 @@ namespace DravoLia.Mail
                 if (isTesting == "Yes")
                 {
                     msg = new MailMessage(settings.GlobalSettings.FromEmail,settings.GlobalSettings.ToEmail);
-                    msg.Subject =  dept + " " + serverSettings.EmailSubject + " " ;
+                    msg.Subject =  dept + " " + serverSettings.EmailSubject + " " + pmEmail;
                 }
                 else
                 {
@@ -152,8 +156,12 @@ namespace DravoLia.Mail
                     msg.Body = EmailBUHBody().Body;
 
 
-                SmtpServer.Send(msg);
-                SmtpServer.Dispose();
+                // Disposing the message closes the attachment files, also when Send throws.
+                using (msg)
+                using (SmtpServer)
+                {
+                    SmtpServer.Send(msg);
+                }
             }
         }
 
@@ -179,8 +187,11 @@ namespace DravoLia.Mail
                 msg.Subject = "Job Update: WIP AND AR Tracking ";
                 msg.Body = sb.ToString();
 
-                SmtpServer.Send(msg);
-                SmtpServer.Dispose();
+                using (msg)
+                using (SmtpServer)
+                {
+                    SmtpServer.Send(msg);
+                }
             }
         }
 

@@ -106,11 +106,12 @@ namespace DravoLia.Reporting
                     {
 
                         // CopyToDataTable throws on an empty sequence, but a nonempty department
-                        // always matches at least its own source row.
+                        // always matches at least its own source row. A row with no department
+                        // gets no workbook.
                         if (!string.IsNullOrEmpty(row["Department"].ToString()))
                             dt2 = dtInfo.Select("Department = '" + row["Department"]?.ToString().Replace("'", "''") + "'").OrderBy(r => r.Field<string>("Project")).CopyToDataTable();
-                        // An empty department reuses the previous department's dt2, so that
-                        // workbook would be rebuilt for this row.
+                        else
+                            continue;
                         if (dt2 != null && dt2.Rows.Count != 0)
                         {
                             RecipSettings = row["Email"].ToString();
@@ -160,21 +161,21 @@ namespace DravoLia.Reporting
 
                     foreach (DataRow row in dtDistinct.Rows)
                     {
+                        // A null department would match nothing below and make CopyToDataTable
+                        // throw, so rows with no department get no workbook.
+                        if (string.IsNullOrEmpty(row["Department"].ToString())) continue;
                         // Runs once because the distinct table has one column; the item itself is
                         // unused.
                         foreach (var item in row.ItemArray)
                         {
-                            // No empty check here: a null department becomes an empty string and
-                            // the filter matches nothing, so CopyToDataTable throws and the catch
-                            // ends the whole run with 1.
                             dt2 = dtInfo.Select("Department = '" + row["Department"]?.ToString().Replace("'", "''") + "'").OrderBy(r => r.Field<string>("ProjectMgr")).ThenBy(r => r.Field<string>("Project")).CopyToDataTable();
                         }
                         if (dt2 != null && dt2.Rows.Count != 0)
                         {
                             var switchVariable = row["Department"];
                             // The switch compares the boxed cell value with string constants, so
-                            // matching is exact and case sensitive. With no default case, an
-                            // unknown department keeps the recipients of the previous department.
+                            // matching is exact and case sensitive. An unknown department goes to
+                            // the default address.
                             switch (switchVariable) {
                                 // Each case maps a database department name to the dept key looked
                                 // up in the report's emaillist.
@@ -219,6 +220,9 @@ namespace DravoLia.Reporting
                                         break;
                                     case "Testing":
                                         RecipSettings = Common.FindEmailRecipients(serverSettings, "TESTING");
+                                        break;
+                                    default:
+                                        RecipSettings = settings.GlobalSettings.DefaultEmail;
                                         break;
                             }
                             System.Console.WriteLine(row["Department"]);
@@ -265,9 +269,9 @@ namespace DravoLia.Reporting
                 {
                     RecipSettings = string.Empty;
 
-                    // Distinct by department and code, so a department with several codes produces
-                    // one mail per code, each holding all of that department's rows.
-                    dtDistinct = new DataView(dtInfo).ToTable(true, "Department", "code");
+                    // Distinct by department, so a department with several codes still gets one
+                    // workbook and one mail holding all of its rows.
+                    dtDistinct = new DataView(dtInfo).ToTable(true, "Department");
                     dt2 = new DataTable();
 
                     foreach (DataRow row in dtDistinct.Rows)
@@ -275,6 +279,8 @@ namespace DravoLia.Reporting
 
                         if (!string.IsNullOrEmpty(row["Department"].ToString()))
                             dt2 = dtInfo.Select("Department = '" + row["Department"]?.ToString().Replace("'", "''") + "'").OrderBy(r => r.Field<string>("Department")).ThenBy(r => r.Field<int>("Level")).CopyToDataTable();
+                        else
+                            continue;
                         if (dt2 != null && dt2.Rows.Count != 0)
                         {
                             var switchVariable = row["Department"];
@@ -344,6 +350,7 @@ namespace DravoLia.Reporting
                         }
                     }
                     Common.LogEntry.Info("Successful: Create Excel and Sent BUH Emails");
+                    return 0;
                 }
             }
             catch (System.Exception ex)
@@ -351,9 +358,7 @@ namespace DravoLia.Reporting
                 Common.LogEntry.Error(ex.ToString() + "Error Create Excel and BUH Emails");
                 return 1;
             }
-            // Also returns 0 when the report has no settings entry, unlike the work in progress
-            // report.
-            return 0;
+            return 1;
         }
 
         /// <summary>
@@ -379,6 +384,7 @@ namespace DravoLia.Reporting
 
                     foreach (DataRow row in dtDistinct.Rows)
                     {
+                        if (string.IsNullOrEmpty(row["Department"].ToString())) continue;
                         foreach (var item in row.ItemArray)
                         {
                             dt2 = dtInfo.Select("Department = '" + row["Department"]?.ToString().Replace("'", "''") + "'").OrderBy(r => r.Field<string>("ProjectMgr")).ThenBy(r => r.Field<string>("Project")).CopyToDataTable();
@@ -449,6 +455,7 @@ namespace DravoLia.Reporting
                         }
                     }
                     Common.LogEntry.Info("Successful: Create Excel and Sent BUH Emails");
+                    return 0;
                 }
             }
             catch (System.Exception ex)
@@ -456,7 +463,7 @@ namespace DravoLia.Reporting
                 Common.LogEntry.Error(ex.ToString() + "Error Create Excel and BUH Emails");
                 return 1;
             }
-            return 0;
+            return 1;
         }
 
 
@@ -483,6 +490,7 @@ namespace DravoLia.Reporting
 
                     foreach (DataRow row in dtDistinct.Rows)
                     {
+                        if (string.IsNullOrEmpty(row["Department"].ToString())) continue;
                         foreach (var item in row.ItemArray)
                         {
                             dt2 = dtInfo.Select("Department = '" + row["Department"]?.ToString().Replace("'", "''") + "'").OrderBy(r => r.Field<string>("ProjectMgr")).ThenBy(r => r.Field<string>("Project")).CopyToDataTable();
@@ -551,7 +559,7 @@ namespace DravoLia.Reporting
                     }
                     Common.LogEntry.Info("Successful: Create Excel and Sent BUH Emails");
                     // A missing settings entry skips this return and reaches the one after the
-                    // catch, so it also yields 0.
+                    // catch, so it yields 1.
                     return 0;
                 }
             }
@@ -560,7 +568,7 @@ namespace DravoLia.Reporting
                 Common.LogEntry.Error(ex.ToString() + "Error Create Excel and BUH Emails");
                 return 1;
             }
-            return 0;
+            return 1;
         }
 
     }

@@ -95,8 +95,7 @@ namespace DravoLia.Utility
 
         /// <summary>
         /// Only the type of YourClassObject is used; its contents are replaced. Returns null for an
-        /// empty string or for any exception during deserialization, so callers cannot tell the two
-        /// apart.
+        /// empty string or for any exception during deserialization; the exception is logged.
         /// </summary>
         public static object CreateObject(string XMLString, object YourClassObject)
         {
@@ -114,8 +113,9 @@ namespace DravoLia.Utility
                 else
                     return null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogEntry.Error(ex.ToString());
                 return null;
             }
         }

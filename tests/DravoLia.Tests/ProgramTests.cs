@@ -31,7 +31,8 @@ namespace DravoLia.Tests
         [Fact]
         public void CommandLineUsageAndErrors()
         {
-            foreach (var (args, message) in new[] { (new[] { "-H" }, Usage), (new string[0], Usage), (new[] { "-X" }, "Invalid argument found: -X"), (new[] { "-N", "" }, "Name of Report cannot be empty") })
+            foreach (var (args, message) in new[] { (new[] { "-H" }, Usage), (new string[0], Usage), (new[] { "-X" }, "Invalid argument found: -X"), (new[] { "-N", "" }, "Name of Report cannot be empty"),
+                (new[] { "-N", "NO_SUCH_REPORT" }, "Invalid argument found: NO_SUCH_REPORT") })
             {
                 var run = fixture.Run(fixture.Settings(), args);
                 Assert.Equal(1, run.Code);
@@ -79,9 +80,10 @@ namespace DravoLia.Tests
         {
             var run = RunReport("FULL_WIP_REPORT");
             var mails = fixture.Mails().OrderBy(m => m.Subject).ToArray();
-            Assert.Equal(new[] { "env.head@company.example,finance@company.example", "mep.head@company.example,mep.deputy@company.example,finance@company.example" },
-                mails.Select(m => m.To));
-            Assert.Equal(new[] { "Env WIP and AR Tracking", "MEP WIP and AR Tracking" }, mails.Select(m => m.Subject));
+            Assert.Equal(0, run.Code);
+            Assert.Equal(new[] { "env.head@company.example,finance@company.example", "mep.head@company.example,mep.deputy@company.example,finance@company.example",
+                "finance@company.example,finance@company.example" }, mails.Select(m => m.To));
+            Assert.Equal(new[] { "Env WIP and AR Tracking", "MEP WIP and AR Tracking", "Water WIP and AR Tracking" }, mails.Select(m => m.Subject));
             var sheet = Sheet(run.Dir, "FULL_WIP_REPORT", "MEP");
             Assert.Equal("MEP : WIP and AR Tracking", sheet.Cell("H1").GetString());
             Assert.Equal("Total", sheet.Cell("A6").GetString());
@@ -118,12 +120,23 @@ namespace DravoLia.Tests
         public void WipArReportAhocWritesAndMailsAWorkbookPerDepartment()
         {
             var run = RunReport("WIP_AR_REPORT_AHOC");
-            Assert.Equal(2, fixture.Mails().Length);
+            Assert.Equal(3, fixture.Mails().Length);
             var sheet = Sheet(run.Dir, "WIP_AR_REPORT_AHOC", "Env");
             Assert.Equal("Env : WIP and AR Tracking", sheet.Cell("H1").GetString());
             Assert.Equal(new[] { "1", "Env", "Casey, Riley", "County Parks" }, new[] { "A4", "B4", "C4", "E4" }.Select(c => sheet.Cell(c).GetString()));
             Assert.Equal(new[] { "2", "Drew, Taylor", "" }, new[] { "A5", "C5", "A6" }.Select(c => sheet.Cell(c).GetString()));
             Assert.True(sheet.Cell("A6").Style.Font.Bold);
+        }
+
+        [Fact]
+        public void AFailedReportEndsWithExitCodeOne()
+        {
+            foreach (var report in new[] { "FT_BUH_EXTRACT", "FULL_WIP_REPORT", "EPR_HR", "WIP_AR_REPORT_AHOC" })
+            {
+                var run = RunReport(report, settings => settings.Servers.ToList().ForEach(s => s.templatefilename = "missing.xlsx"));
+                Assert.Equal(1, run.Code);
+                Assert.Empty(fixture.Mails());
+            }
         }
 
         [Fact]
@@ -143,7 +156,7 @@ namespace DravoLia.Tests
         public void MissingSettingsFileEndsWithAMessage()
         {
             var run = fixture.Run(fixture.Settings(), "-N", "FULL_WIP_REPORT", "-C", "missing.xml");
-            Assert.Equal(0, run.Code);
+            Assert.Equal(1, run.Code);
             Assert.Contains("configuration file does not exist", run.Output);
             Assert.DoesNotContain("Exception", run.Output);
             Assert.Empty(fixture.Mails());
