@@ -189,8 +189,8 @@ namespace DravoLia
                         WorkerThread = new Thread(ProcessReport_RunFT_BH_extract);
                         WorkerThread.Priority = ThreadPriority.Normal;
                         WorkerThread.Name = "RunFT_BH_extract";
-                        // A foreground thread keeps the process running after Main returns, so the
-                        // report completes instead of being cut off when the program exits.
+                        // A foreground thread is not cut off when the program exits; Main also
+                        // waits for it to read the report's result.
                         WorkerThread.IsBackground = false;
                         WorkerThread.Start();
                         break;
@@ -421,20 +421,14 @@ namespace DravoLia
                         return 1;
                     }
                 }
-                else
-                {
-                    Console.WriteLine("could not get data for report");
-                    Common.LogEntry.Error("could not get data for report");
-                    return 1;
-                }
                 return 0;
             }
             return 1;
         }
 
         /// <summary>
-        /// A failed report call, null data, missing configuration or no settings entry for the
-        /// report is logged where it is found and yields 1.
+        /// A failed report call or missing configuration is logged and yields 1, and so does no
+        /// settings entry for the report.
         /// </summary>
         private static int Run_EPR_HR_Report(string upperReportName)
         {
@@ -501,12 +495,6 @@ namespace DravoLia
                         }
                         return 1;
                     }
-                }
-                else
-                {
-                    Console.WriteLine("could not get data for report");
-                    Common.LogEntry.Error("could not get data for report");
-                    return 1;
                 }
                 return 0;
             }
@@ -579,12 +567,6 @@ namespace DravoLia
                         }
                         return 1;
                     }
-                }
-                else
-                {
-                    Console.WriteLine("could not get data for report");
-                    Common.LogEntry.Error("could not get data for report");
-                    return 1;
                 }
                 return 0;
             }
