@@ -172,11 +172,10 @@ namespace DravoLia.Reporting
                         }
                         if (dt2 != null && dt2.Rows.Count != 0)
                         {
-                            var switchVariable = row["Department"];
                             // The switch compares the boxed cell value with string constants, so
                             // matching is exact and case sensitive. An unknown department goes to
                             // the default address.
-                            switch (switchVariable) {
+                            switch (row["Department"]) {
                                 // Each case maps a database department name to the dept key looked
                                 // up in the report's emaillist.
                                 case "MEP":
@@ -283,8 +282,7 @@ namespace DravoLia.Reporting
                             continue;
                         if (dt2 != null && dt2.Rows.Count != 0)
                         {
-                            var switchVariable = row["Department"];
-                            switch (switchVariable)
+                            switch (row["Department"])
                             {
                                 case "MEP":
                                     RecipSettings = Common.FindEmailRecipients(serverSettings, "MEP");
@@ -394,8 +392,7 @@ namespace DravoLia.Reporting
                             // Reset per department so a failed lookup cannot carry over the
                             // previous department's recipients.
                             RecipSettings = string.Empty;
-                            var switchVariable = row["Department"];
-                            switch (switchVariable)
+                            switch (row["Department"])
                             {
                                 case "MEP":
                                     RecipSettings = Common.FindEmailRecipients(serverSettings, "MEP");
@@ -499,9 +496,7 @@ namespace DravoLia.Reporting
                         {
                             // No reset here, but the default case always assigns, so every case
                             // overwrites RecipSettings.
-                            var switchVariable = row["Department"];
-
-                            switch (switchVariable) {
+                            switch (row["Department"]) {
                                 case "MEP":
                                     RecipSettings = Common.FindEmailRecipients(serverSettings, "MEP");
                                     break;
