@@ -35,8 +35,8 @@ namespace DravoLia.ReportGenerators
                 
             }
 
-            var dtServerSettings = Common.GetServerSettings(settings, reportName);
-            if (dtServerSettings != null)
+            var serverSettings = Common.GetServerSettings(settings, reportName);
+            if (serverSettings != null)
             {
 
 
@@ -48,9 +48,7 @@ namespace DravoLia.ReportGenerators
 				{
 					// The procedure name is used as the whole command text, so it must run as a
 					// plain statement.
-					var sql = dtServerSettings.storeproc;
-
-					using (var da = new SqlDataAdapter(sql, conn))
+					using (var da = new SqlDataAdapter(serverSettings.storeproc, conn))
 					{
 						// Fill opens and closes the connection itself; the finally block also
 						// disposes it whether or not Fill succeeded.
