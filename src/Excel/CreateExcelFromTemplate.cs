@@ -54,16 +54,14 @@ namespace DravoLia.Excel
                     if (dtInfo.Columns.Contains("email")) dtInfo.Columns.Remove("email");
                     if (dtInfo.Columns.Contains("WIP Days Unbilled60")) dtInfo.Columns.Remove("WIP Days Unbilled60");
 
-                    var headerValue = new string[dtInfo.Columns.Count];
                     // This is single-letter arithmetic, so it gives a real column letter only for
                     // up to 26 columns. For example, 12 columns give 'A' + 11 = 'L'. It sets the
                     // right edge of the total row.
                     char c = (char)(('A') + (dtInfo.Columns.Count - 1));
                     var rows = dtInfo.Select();
-                    var data = new string[rows.Count(), dtInfo.Columns.Count];
                     // j starts at 2 and rises once per row. The first data row (row 4) is
                     // therefore shaded light blue, and shading alternates from there.
-                    int rowCount = 4, i = 0, j = 2, totalwip = 0, totalwip60 = 0, ninetyto120 = 0, over120 = 0, RowsCount = 0;
+                    int rowCount = 4, j = 2, totalwip = 0, totalwip60 = 0, ninetyto120 = 0, over120 = 0, RowsCount = 0;
                     string sHeader = "";
                     foreach (DataRow row in rows)
                     {
@@ -166,18 +164,12 @@ namespace DravoLia.Excel
                         excelSheet.Cells[3, 6] = "Total WIP as of " + System.DateTime.Now.AddDays(-3).ToString("MM/dd/yyyy");
                         excelSheet.Cells[3, 7] = "WIP > 60 as of " + System.DateTime.Now.AddDays(-3).ToString("MM/dd/yyyy");
                         excelSheet.Cells[1, 11] = System.DateTime.Now.ToString("MM/dd/yyyy");
-                        if (b == 1) excelSheet.Cells[1, 8] = (String)sHeader.ToString();
+                        if (b == 1) excelSheet.Cells[1, 8] = sHeader;
                         rowCount++;
                         j++;
-                        i++;
                     }
-                    // The decrement and the increment below cancel out, so the total row sits
-                    // directly under the last data row. With no data rows, it lands on row 4.
-                    rowCount--;
-
-                    // Add total at end of report and change font bold and color
-                    rowCount++;
-
+                    // Add total at end of report and change font bold and color. The total row
+                    // sits directly under the last data row, and on row 4 when there are none.
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Bold = true;
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Color = Color.White;
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Interior.Color = Color.DarkBlue;
@@ -243,15 +235,13 @@ namespace DravoLia.Excel
                 // Level is removed before counting, so every column index below is computed
                 // without it.
                 if (dtInfo.Columns.Contains("Level")) dtInfo.Columns.Remove("Level");
-                var headerValue = new string[dtInfo.Columns.Count];
 
                 var rows = dtInfo.Select();
-                var data = new string[rows.Count(), dtInfo.Columns.Count];
-                int rowCount = 4, i = 0, j = 2, RowsCount = 0;
+                int rowCount = 4, j = 2, RowsCount = 0;
                 string sHeader = "";
                 try
                 {
-                    // 1.loop through data rows
+                    //loop through data rows
                     foreach (DataRow row in rows)
                     {
                         RowsCount++;
@@ -276,11 +266,10 @@ namespace DravoLia.Excel
                             }
                         }
                         // The header goes to G1 here, while the WIP reports use H1.
-                        if (b == 1) excelSheet.Cells[1, 7] = (String)sHeader.ToString();
+                        if (b == 1) excelSheet.Cells[1, 7] = sHeader;
 
                         rowCount++;
                         j++;
-                        i++;
                     }
 
                     excelSheet.Cells[rowCount, 1] = "Total";
@@ -368,11 +357,9 @@ namespace DravoLia.Excel
                 if (dtInfo.Columns.Contains("email")) dtInfo.Columns.Remove("email");
                 if (dtInfo.Columns.Contains("WIP Days Unbilled60")) dtInfo.Columns.Remove("WIP Days Unbilled60");
 
-                var headerValue = new string[dtInfo.Columns.Count];
                 char c = (char)(('A') + (dtInfo.Columns.Count - 1));
                 var rows = dtInfo.Select();
-                var data = new string[rows.Count(), dtInfo.Columns.Count];
-                int rowCount = 4, i = 0, j = 2, totalwip = 0, totalwip60 = 0, ninetyto120 = 0, over120 = 0, totalContractValue = 0, CyritoBilledFee = 0, RowsCount = 0;
+                int rowCount = 4, j = 2, totalwip = 0, totalwip60 = 0, ninetyto120 = 0, over120 = 0, totalContractValue = 0, CyritoBilledFee = 0, RowsCount = 0;
                 string sHeader = "";
                 try
                 {
@@ -471,16 +458,11 @@ namespace DravoLia.Excel
                         excelSheet.Cells[3, 9] = "Total WIP as of " + System.DateTime.Now.AddDays(-3).ToString("MM/dd/yyyy");
                         excelSheet.Cells[3, 10] = "WIP > 60 as of " + System.DateTime.Now.AddDays(-3).ToString("MM/dd/yyyy");
                         excelSheet.Cells[1, 12] = System.DateTime.Now.ToString("MM/dd/yyyy");
-                        if (b == 1) excelSheet.Cells[1, 8] = (String)sHeader.ToString();
+                        if (b == 1) excelSheet.Cells[1, 8] = sHeader;
                         rowCount++;
                         j++;
-                        i++;
                     }
-                    rowCount--;
-
                     // Add total at end of report and change font bold and color
-                    rowCount++;
-
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Bold = true;
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Color = Color.White;
                     excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Interior.Color = Color.DarkBlue;
@@ -570,7 +552,7 @@ namespace DravoLia.Excel
                             }
                         }
                         excelSheet.Cells[1, 12] = System.DateTime.Now.ToString("MM/dd/yyyy");
-                        if (b == 1) excelSheet.Cells[1, 8] = (String)sHeader.ToString();
+                        if (b == 1) excelSheet.Cells[1, 8] = sHeader;
                         rowCount++;
                         j++;
                     }
@@ -627,7 +609,7 @@ namespace DravoLia.Excel
                 if (dtInfo.Columns.Contains("WIP Days Unbilled60")) dtInfo.Columns.Remove("WIP Days Unbilled60");
                 string c = GetXLColName(dtInfo.Columns.Count - 2);
                 var data = dtInfo.Select();
-                int rowCount = 4, i = 0, j = 2, RowsCount = 0;
+                int rowCount = 4, j = 2, RowsCount = 0;
                 try
                 {
                     //loop through data rows
@@ -699,13 +681,12 @@ namespace DravoLia.Excel
 
                         rowCount++;
                         j++;
-                        i++;
                     }
                     // formart last to bold and color filled
-                    excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Bold = true;
-                    excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Font.Color = Color.White;
-                    excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].Interior.Color = Color.DarkBlue;
-                    excelSheet.Range["A" + rowCount.ToString(), c.ToString() + rowCount.ToString()].NumberFormat = " #,###,###";
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Font.Bold = true;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Font.Color = Color.White;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].Interior.Color = Color.DarkBlue;
+                    excelSheet.Range["A" + rowCount.ToString(), c + rowCount.ToString()].NumberFormat = " #,###,###";
 
                     excel.UserControl = true;
                     excelBook.SaveAs(outputpath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing,
@@ -753,7 +734,7 @@ namespace DravoLia.Excel
             {
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = Convert.ToInt32((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;
