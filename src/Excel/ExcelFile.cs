@@ -36,7 +36,6 @@ namespace DravoLia.Excel
         
         public void openExcel()
         {
-            myExcelApplication = null;
             myExcelApplication = new Excel.Application();
             // Alerts are off so that saving over an existing file does not stop on a prompt.
             myExcelApplication.DisplayAlerts = false;

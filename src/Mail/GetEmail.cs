@@ -29,7 +29,6 @@ namespace DravoLia.Mail
             {
 
                 StringBuilder strText = new StringBuilder();
-                string pmEmail = emailAddress;
                 string isTesting = serverSettings.testing;
                 MailMessage msg;
 
@@ -38,7 +37,7 @@ namespace DravoLia.Mail
                 if (isTesting == "Yes")
                 {
                      msg = new MailMessage(settings.GlobalSettings.FromEmail, settings.GlobalSettings.ToEmail);
-                    msg.Subject = serverSettings.EmailSubject + pmEmail + "";
+                    msg.Subject = serverSettings.EmailSubject + emailAddress;
                 }
                 else
                 {
@@ -69,7 +68,7 @@ namespace DravoLia.Mail
                    
                     // strText is built but never put into the body; the body comes only from the
                     // templates below.
-                    strText.AppendLine("File Attached: " + filename.ToString().Replace(inDir, ""));
+                    strText.AppendLine("File Attached: " + filename.Replace(inDir, ""));
                 }
                 else
                 {
@@ -105,14 +104,13 @@ namespace DravoLia.Mail
             if (serverSettings != null)
             {
                 StringBuilder strText = new StringBuilder();
-                string pmEmail =emailAddress;
                 string isTesting = serverSettings.testing;
                 MailMessage msg;
 
                 if (isTesting == "Yes")
                 {
                     msg = new MailMessage(settings.GlobalSettings.FromEmail,settings.GlobalSettings.ToEmail);
-                    msg.Subject =  dept + " " + serverSettings.EmailSubject + " " + pmEmail;
+                    msg.Subject =  dept + " " + serverSettings.EmailSubject + " " + emailAddress;
                 }
                 else
                 {
@@ -143,7 +141,7 @@ namespace DravoLia.Mail
                     msg.Attachments.Add(attachment);
                     // Removing inDir from the path leaves only the part under the input directory;
                     // for example, inDir\Reports\a.xlsx becomes \Reports\a.xlsx.
-                    strText.AppendLine("File Attached: " + filename.ToString().Replace(inDir, ""));
+                    strText.AppendLine("File Attached: " + filename.Replace(inDir, ""));
                 }
                 else
                 {

@@ -33,9 +33,7 @@ namespace DravoLia.Utility
         /// </summary>
         public static ServerSettings GetServerSettings(Settings settings, string reportName)
         {
-            var serverSettings = settings?.Servers?.Where(x => x.reportname.ToUpper() == reportName.ToUpper()).FirstOrDefault();
-
-            return serverSettings;
+            return settings?.Servers?.Where(x => x.reportname.ToUpper() == reportName.ToUpper()).FirstOrDefault();
         }
 
         /// <summary>
@@ -94,8 +92,8 @@ namespace DravoLia.Utility
         }
 
         /// <summary>
-        /// Only the type of YourClassObject is used; its contents are replaced. Returns null for an
-        /// empty string or for any exception during deserialization; the exception is logged.
+        /// Only the type of YourClassObject is used. Returns null for an empty string or for any
+        /// exception during deserialization; the exception is logged.
         /// </summary>
         public static object CreateObject(string XMLString, object YourClassObject)
         {
@@ -106,9 +104,7 @@ namespace DravoLia.Utility
                     System.Xml.Serialization.XmlSerializer xmlSerializer =
                             new System.Xml.Serialization.XmlSerializer(YourClassObject.GetType());
 
-                    YourClassObject = xmlSerializer.Deserialize(new System.IO.StringReader(XMLString));
-
-                    return YourClassObject;
+                    return xmlSerializer.Deserialize(new System.IO.StringReader(XMLString));
                 }
                 else
                     return null;
