@@ -623,7 +623,7 @@ namespace DravoLia
                                         }
                                         else
                                         {
-                                            Console.WriteLine(string.Format("Name of Report cannot be empty"));
+                                            Console.WriteLine("Name of Report cannot be empty");
                                             Common.LogEntry.Error("Invalid argument");
                                             PrintUsage();
                                             return 1;
@@ -632,7 +632,7 @@ namespace DravoLia
                                 }
                                 else
                                 {
-                                    Console.WriteLine(string.Format("Invalid number of arguments"));
+                                    Console.WriteLine("Invalid number of arguments");
                                     Common.LogEntry.Error("Invalid number of arguments");
                                     PrintUsage();
                                     return 1;
@@ -664,7 +664,7 @@ namespace DravoLia
                                         }
                                         else
                                         {
-                                            Console.WriteLine(string.Format("Name of configuration file cannot be empty"));
+                                            Console.WriteLine("Name of configuration file cannot be empty");
                                             Common.LogEntry.Error("Invalid argument");
                                             PrintUsage();
                                             return 1;
@@ -673,7 +673,7 @@ namespace DravoLia
                                 }
                                 else
                                 {
-                                    Console.WriteLine(string.Format("Invalid number of arguments"));
+                                    Console.WriteLine("Invalid number of arguments");
                                     Common.LogEntry.Error("Invalid number of arguments");
                                     PrintUsage();
                                     return 1;
@@ -689,7 +689,7 @@ namespace DravoLia
                             break;
 
                         default:
-                            Console.WriteLine(string.Format("Invalid number of arguments"));
+                            Console.WriteLine("Invalid number of arguments");
                             Common.LogEntry.Error("Invalid number of arguments");
                             PrintUsage();
                             return 1;
@@ -698,7 +698,7 @@ namespace DravoLia
             }
             else
             {
-                Console.WriteLine(string.Format("Invalid number of argumants"));
+                Console.WriteLine("Invalid number of argumants");
                 Common.LogEntry.Error("Invalid number of argumants");
                 PrintUsage();
                 return 1;
