@@ -12,9 +12,9 @@ namespace DravoLia.Excel
 {
     /// <summary>
     /// Each public method fills worksheet 1 of a configured template and saves it under the output
-    /// directory as "&lt;outputfilename&gt;_&lt;manager&gt;_&lt;MonthDay&gt;.xlsx". Data rows start
-    /// at row 4, and rows 1 to 3 hold the template's headings plus the date and header text written
-    /// here.
+    /// directory as "&lt;outputfilename&gt;_&lt;department&gt;_&lt;MonthDay&gt;.xlsx". Data rows
+    /// start at row 4, and rows 1 to 3 hold the template's headings plus the date and header text
+    /// written here.
     /// </summary>
     public class CreateExcelFromTemplate
     {
@@ -23,7 +23,7 @@ namespace DravoLia.Excel
         /// those sums as plain numbers in a total row. Returns the saved path, an empty string on
         /// any failure, or an empty string when no server settings are found for ReportName.
         /// </summary>
-        public static string BUH_FRI_ONLY_WIP_CreateExcel(DataTable dtInfo, string ProjectMgr, int b, Models.Settings settings = null, string ReportName = "")
+        public static string BUH_FRI_ONLY_WIP_CreateExcel(DataTable dtInfo, string Department, int b, Models.Settings settings = null, string ReportName = "")
         {
             var serverSettings = Utility.Common.GetServerSettings(settings, ReportName);
             if (serverSettings != null)
@@ -34,10 +34,9 @@ namespace DravoLia.Excel
                 // int.Parse then treats "," as a thousands separator. "MMMMdd" then yields English
                 // month names, for example "March05", so file names stay the same on any machine.
                 Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
-                // Commas in the manager name become underscores, so "Last, First" turns into
-                // "Last_ First". The name has only a month and day, so a second run on the same
-                // day maps to the same file.
-                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + ProjectMgr.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
+                // Commas in the department name become underscores. The name has only a month
+                // and day, so a second run on the same day maps to the same file.
+                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + Department.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
                 Microsoft.Office.Interop.Excel.Application excel = null;
                 try
                 {
@@ -215,14 +214,14 @@ namespace DravoLia.Excel
         /// G to K and SUM for L to AI. Columns A to AI (35 columns) are assumed, whatever the
         /// DataTable width.
         /// </summary>
-        public static string EPR_HR_CreateExcel(DataTable dtInfo, string projectMgr, int b, Models.Settings settings = null, string ReportName = "")
+        public static string EPR_HR_CreateExcel(DataTable dtInfo, string department, int b, Models.Settings settings = null, string ReportName = "")
         {
             var serverSettings = Utility.Common.GetServerSettings(settings, ReportName);
             if (serverSettings != null)
             {
                 string templateFilePath = Path.Combine(ConfigurationManager.AppSettings["InputDirectory"].ToString(), serverSettings.templatefilename);
                 Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
-                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + projectMgr.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
+                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + department.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
 
                 // This file deletion and the Excel start-up sit outside the try. A locked file or
                 // a failed Excel launch throws to the caller, with no e-mail sent.
@@ -336,7 +335,7 @@ namespace DravoLia.Excel
         /// This works like BUH_FRI_ONLY_WIP_CreateExcel but with a wider layout. It adds contract
         /// and billed-fee sums and moves the totals to columns G, H, I, J, Q and R.
         /// </summary>
-        public static string FULL_WIP_REPORT_CreateExcel(DataTable dtInfo, string ProjectMgr, int b, Models.Settings settings = null, string ReportName = "")
+        public static string FULL_WIP_REPORT_CreateExcel(DataTable dtInfo, string Department, int b, Models.Settings settings = null, string ReportName = "")
         {
             var serverSettings = Utility.Common.GetServerSettings(settings, ReportName);
             if (serverSettings != null)
@@ -344,7 +343,7 @@ namespace DravoLia.Excel
                 //get excel template path 
                 string templateFilePath = Path.Combine(ConfigurationManager.AppSettings["InputDirectory"].ToString(), serverSettings.templatefilename);
                 Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
-                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + ProjectMgr.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
+                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + Department.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
                 // Deleting the old file and starting Excel happen before the try. Failures in
                 // these steps reach the caller directly.
                 if (File.Exists(outputpath)) { File.Delete(outputpath); }
@@ -504,7 +503,7 @@ namespace DravoLia.Excel
         /// row. Returns the saved path, or an empty string on any failure or when no server
         /// settings are found for ReportName.
         /// </summary>
-        public static string WIP_AR_REPORT_AHOC_CreateExcel(DataTable dtInfo, string ProjectMgr, int b = 0, Models.Settings settings = null, string ReportName = "")
+        public static string WIP_AR_REPORT_AHOC_CreateExcel(DataTable dtInfo, string Department, int b = 0, Models.Settings settings = null, string ReportName = "")
         {
             var serverSettings = Utility.Common.GetServerSettings(settings, ReportName);
             if (serverSettings != null)
@@ -512,7 +511,7 @@ namespace DravoLia.Excel
                 //get excel template path 
                 string templateFilePath = Path.Combine(ConfigurationManager.AppSettings["InputDirectory"].ToString(), serverSettings.templatefilename);
                 Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
-                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + ProjectMgr.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
+                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + Department.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
                 if (File.Exists(outputpath)) { File.Delete(outputpath); }
 
                 Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
@@ -589,7 +588,7 @@ namespace DravoLia.Excel
         /// Maps named source columns onto fixed positions 1 to 24. The source table must contain
         /// every named column, or the row lookup throws and the catch returns an empty string.
         /// </summary>
-        public static string FT_BUH_EXTRACT_CreateExcel(DataTable dtInfo, string ProjectMgr, int b, Models.Settings settings = null, string ReportName = "")
+        public static string FT_BUH_EXTRACT_CreateExcel(DataTable dtInfo, string Department, int b, Models.Settings settings = null, string ReportName = "")
         {
             var serverSettings = Utility.Common.GetServerSettings(settings, ReportName);
             if (serverSettings != null)
@@ -597,7 +596,7 @@ namespace DravoLia.Excel
                 //get excel template path 
                 string templateFilePath = Path.Combine(ConfigurationManager.AppSettings["InputDirectory"].ToString(), serverSettings.templatefilename);
                 Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
-                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + ProjectMgr.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
+                string outputpath = Path.Combine(serverSettings.outputdirectory, serverSettings.outputfilename + "_" + Department.Replace(",", "_") + "_" + DateTime.Now.ToString("MMMMdd") + ".xlsx");
                 if (File.Exists(outputpath)) { File.Delete(outputpath); }
 
                 Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
